@@ -31,9 +31,14 @@ namespace AppServer
             Thread.Sleep(Timeout.Infinite);
         }
 
-        void Received(string operation, params object[] sent)
+        static void Log(string operation, params object[] sent)
         {
             Console.WriteLine(operation + "(" + string.Join(", ", Array.ConvertAll(sent, Show)) + ")");
+        }
+
+        void Received(string operation, params object[] sent)
+        {
+            Log(operation, sent);
             if (!loggedIn)
             {
                 throw new FaultException(operation + ": the session has not logged in");
@@ -52,7 +57,7 @@ namespace AppServer
 
         public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
-            Console.WriteLine("ProgramLogin(" + Show(pDataIN) + ")");
+            Log("ProgramLogin", (object)pDataIN);
             string user = pDataIN != null && pDataIN.Length > 0 ? pDataIN[0] as string : null;
             pDataOUT = pDataIN;
             if (string.IsNullOrEmpty(user))
@@ -67,7 +72,7 @@ namespace AppServer
 
         public DateTime BuscarFechaServidor()
         {
-            Console.WriteLine("BuscarFechaServidor()");
+            Log("BuscarFechaServidor");
             return DateTime.Now;
         }
 
