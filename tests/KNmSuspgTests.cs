@@ -5,6 +5,7 @@ using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using System.Text;
+using System.Threading;
 using AppServer;
 using KNmSuspgBD;
 using Xunit;
@@ -75,6 +76,11 @@ namespace Tests
             Assert.Equal("ProgramLogin: no user was given", error);
             Assert.Equal(0, suspg.ProgramLogin(new object[] { "ana", "clave" }, out dataOut, out error));
             Assert.Equal(new object[] { "ana", "clave" }, dataOut);
+
+            // Connecting again ends the session of the earlier channel.
+            suspg.Set_Appserver("localhost", server.Port);
+            for (int i = 0; i < 50 && !server.Log.ToString().Contains("Session of \"ana\" closed"); i++) Thread.Sleep(100);
+            Assert.Contains("Session of \"ana\" closed", server.Log.ToString());
         }
 
         [Fact]

@@ -562,13 +562,17 @@ namespace KNmSuspgBD
         #region Methods OF Appserver
 
         /// <summary>
-        /// Stores the endpoint values and creates a new channel, replacing any earlier one without
-        /// closing it.
+        /// Stores the endpoint values and creates a new channel, aborting any earlier one, which a
+        /// reconnect finds faulted or with its connection lost.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+            {
+                (com as ICommunicationObject).Abort();
+            }
             com = new ServiceWrapper<IKactusWcfService>(valueA, valueB).Channel;
         }
 

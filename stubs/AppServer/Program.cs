@@ -1,6 +1,6 @@
 // Stand-in for the application server, which can't be had here: a plain WCF service of the
 // contract IKactusWcfService on net.tcp://localhost:{port}/KNmSuspgWCF, answering each call from
-// what it was sent and writing one line for each call it receives.
+// what it was sent and writing one line for each call it receives and each session that closes.
 using System;
 using System.Collections.Generic;
 using System.ServiceModel;
@@ -10,11 +10,11 @@ using KactusComBridge.ServiceReference;
 namespace AppServer
 {
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
-    public class KactusWcfService : IKactusWcfService
+    public class KactusWcfService : IKactusWcfService, IDisposable
     {
         /// <summary>Data providers of all sessions: provider name to the last packet applied.</summary>
         static readonly Dictionary<string, object> Store = new Dictionary<string, object>();
-        bool loggedIn;
+        string loggedInUser;
 
         public static ServiceHost Open(int port)
         {
@@ -22,6 +22,11 @@ namespace AppServer
             host.AddServiceEndpoint(typeof(IKactusWcfService), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + port + "/KNmSuspgWCF");
             host.Open();
             return host;
+        }
+
+        public void Dispose()
+        {
+            Console.WriteLine("Session of " + Show(loggedInUser) + " closed");
         }
 
         static void Main(string[] args)
@@ -39,7 +44,7 @@ namespace AppServer
         void Received(string operation, params object[] sent)
         {
             Log(operation, sent);
-            if (!loggedIn)
+            if (loggedInUser == null)
             {
                 throw new FaultException(operation + ": the session has not logged in");
             }
@@ -65,7 +70,7 @@ namespace AppServer
                 pStError = "ProgramLogin: no user was given";
                 return 1;
             }
-            loggedIn = true;
+            loggedInUser = user;
             pStError = "";
             return 0;
         }
