@@ -77,8 +77,11 @@ namespace Tests
             Assert.Equal(0, suspg.ProgramLogin(new object[] { "ana", "clave" }, out dataOut, out error));
             Assert.Equal(new object[] { "ana", "clave" }, dataOut);
 
-            // Connecting again ends the session of the earlier channel.
+            // Connecting again ends the session of the earlier channel. The new channel is used at
+            // once, as a reconnect does: under Mono the server accepts no other connection while a
+            // connected channel has sent nothing.
             suspg.Set_Appserver("localhost", server.Port);
+            Assert.Equal(0, suspg.ProgramLogin(new object[] { "ana", "clave" }, out dataOut, out error));
             for (int i = 0; i < 50 && !server.Log.ToString().Contains("Session of \"ana\" closed"); i++) Thread.Sleep(100);
             Assert.Contains("Session of \"ana\" closed", server.Log.ToString());
         }
