@@ -10,7 +10,7 @@ namespace KNmSuspgBD
     [Guid("6B980DD9-341D-4931-8A6B-FE02E35E381E")]
     public interface IKNmSuspg
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
 
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
 

@@ -37,8 +37,8 @@ namespace KNmSuspgBD
         /// <summary>
         /// Endpoint values from the last Set_Appserver call, reused when the channel is rebuilt.
         /// </summary>
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
 
         public KNmSuspg()
         {
@@ -53,7 +53,7 @@ namespace KNmSuspgBD
         private void InicializaServer()
         {
             // The channel must be rebuilt before the login, since ProgramLogin sends on com.
-            this.Set_Appserver(g_valueA, g_valueB);
+            this.Set_Appserver(g_host, g_port);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
@@ -565,15 +565,15 @@ namespace KNmSuspgBD
         /// Stores the endpoint values and creates a new channel, aborting any earlier one, which a
         /// reconnect finds faulted or with its connection lost.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             if (com != null)
             {
                 (com as ICommunicationObject).Abort();
             }
-            com = new ServiceWrapper<IKactusWcfService>(valueA, valueB).Channel;
+            com = new ServiceWrapper<IKactusWcfService>(host, port).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)
