@@ -124,7 +124,7 @@ namespace KNmSuspgBD
                 Params = "";
             }
             object[] pParams;
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
             {
                 pParams = (object[])Params;
             }
