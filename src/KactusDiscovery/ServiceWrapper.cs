@@ -3,8 +3,8 @@ using System.ServiceModel;
 namespace KactusDiscovery
 {
     /// <summary>
-    /// Opens a channel of contract T to the application server at host and port,
-    /// over net.tcp, whose transport session the session-mode contract needs.
+    /// Opens a channel of contract T to the application server at host and port, over net.tcp,
+    /// whose transport session the session-mode contract needs.
     /// </summary>
     public class ServiceWrapper<T>
     {
